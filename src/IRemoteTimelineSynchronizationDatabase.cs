@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Threading.Tasks;
-using ManicTime.Client.Logging;
 using ManicTime.Storage;
 using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Timelines.ChangeLogs.Schema;

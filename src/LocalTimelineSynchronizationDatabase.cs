@@ -94,7 +94,7 @@ namespace ManicTime.Client
                     TimelineSchemas.PublicSchemas.First(s => s.Type.Name == schemaType.Name && s.Type.Version == schemaType.Version);
 
                 var createTimeline =
-                    new CreateTimeline(timelineKey, environmentId, timelineKey, systemEnvironment, changeLogSchema);
+                    new CreateTimeline(timelineKey, environmentId, name, systemEnvironment, changeLogSchema);
 
                 var timeline = await _timelineService.CreateTimelineReplicaAsync(createTimeline, cancellationToken)
                     .ConfigureAwait(false);

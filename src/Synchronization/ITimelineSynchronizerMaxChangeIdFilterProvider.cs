@@ -1,4 +1,3 @@
-using ManicTime.Client.Logging;
 using ManicTime.Storage;
 using Shared.Storage.Timelines.ChangeLogs;
 

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using ManicTime.Client.Logging;
 using ManicTime.Client.ServerCommunication;
-using ManicTime.Client.ServerCommunication.Exceptions;
-using ManicTime.Client.ServerCommunication.Json.Converters;
 using ManicTime.Client.ServerCommunication.V3;
 using ManicTime.Client.ServerCommunication.V3.Resources;
 using ManicTime.Storage;
-using Shared.Storage.Tags;
 using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
 
@@ -51,9 +47,16 @@ namespace ManicTime.Client.Synchronization
 
 		public async Task<TimelineSynchronizationState> GetTimelineStateAsync(string timelineKey, CancellationToken cancellationToken)
 		{
-			var timeline = await ServerHttpClientSender.SendRequestAsync(serverHttpClient => _serverHttpClientFactory.Create(serverHttpClient)
-				.GetTimelineAsync(timelineKey, cancellationToken), _serverUrl, _credentials, _defaultRequestHeaders).ConfigureAwait(false);
-			return CreateTimelineSynchronizationState(timeline.Value);
+			try
+			{
+				var timeline = await ServerHttpClientSender.SendRequestAsync(serverHttpClient => _serverHttpClientFactory.Create(serverHttpClient)
+					.GetTimelineAsync(timelineKey, cancellationToken), _serverUrl, _credentials, _defaultRequestHeaders).ConfigureAwait(false);
+				return CreateTimelineSynchronizationState(timeline.Value);
+			}
+			catch (RemoteTimelineNotFoundException)
+			{
+				return null;
+			}
 		}
 
 		/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using ManicTime.Client.ServerCommunication.Exceptions;
 
 namespace ManicTime.Client.Storage.Synchronization
 {

@@ -1,0 +1,7 @@
+namespace ManicTime.Client.ServerCommunication.V3.Resources
+{
+	public class V3HomeResource
+	{
+		public V3EnvironmentResource HomeEnvironment { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Oblatix.ManicTime.Shared.DeviceInformation
+{
+	public interface IDeviceInfoReader
+	{
+		string ReadDeviceName();
+		string ReadOSInformation();
+		DeviceInfo GetDeviceInfo();
+	}
+}

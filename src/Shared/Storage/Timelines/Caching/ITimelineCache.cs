@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Shared.Storage.Timelines.Caching
+{
+	public interface ITimelineCache
+	{
+		IEnumerable<Timeline> Timelines { get; }
+	}
+}

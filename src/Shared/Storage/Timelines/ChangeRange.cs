@@ -1,0 +1,14 @@
+using ManicTime.Storage;
+
+namespace Shared.Storage.Timelines
+{
+	public class ChangeRange
+	{
+		public ChangeRange(RandomSequence to)
+		{
+			To = to;
+		}
+
+		public RandomSequence To { get; }
+	}
+}

@@ -1,0 +1,4 @@
+namespace Shared.Storage.Timelines
+{
+	public enum TimelineHome { Device }
+}

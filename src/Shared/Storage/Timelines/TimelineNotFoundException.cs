@@ -1,0 +1,11 @@
+using System;
+
+namespace Shared.Storage.Timelines
+{
+	public class TimelineNotFoundException : Exception
+	{
+		public TimelineNotFoundException(string timelineKey) : base($"Timeline '{timelineKey}' was not found.")
+		{
+		}
+	}
+}
