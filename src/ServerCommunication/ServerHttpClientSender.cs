@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace ManicTime.Client.ServerCommunication
 {
 	/// <summary>
-	/// Hands send an HttpClient for the server, with the credentials and default headers, and
+	/// Gives send an HttpClient for the server, with the credentials and default headers, and
 	/// disposes it afterwards.
 	/// </summary>
 	public static class ServerHttpClientSender
